@@ -1,0 +1,67 @@
+using System;
+using System.Diagnostics;
+
+using GarbeLio.Model;
+using GarbeLio.Resources;
+
+namespace GarbeLio.Commands
+{
+    class RefreshDataCommand : CommandBase<OverallViewModel>
+    {
+        private readonly System.Windows.Input.ICommand _refreshDynamicComponents;
+
+        public RefreshDataCommand(CommandBasicArgs<OverallViewModel> basicArgs, System.Windows.Input.ICommand refreshDynamicComponents)
+            : base(basicArgs)
+        {
+            _refreshDynamicComponents = refreshDynamicComponents;
+        }
+
+        /// <summary>
+        /// Refreshes the dynamic components first, then the endpoint id. A failure in the first
+        /// step is only logged, so the second still runs. A failure in the endpoint step is shown
+        /// in EndPointTextStatus and rethrown at the end.
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            Exception exception=null;
+            try
+            {
+                _refreshDynamicComponents.Execute(parameter);
+            }
+            catch (Exception e)
+            {
+                
+                Trace.TraceError(e.ToString());
+
+            }
+
+            try
+            {
+                RefreshEndPointId();
+            }
+            catch (Exception e)
+            {
+                ViewModel.EndPointTextStatus = e.Message;
+                if (exception == null)
+                {
+                    exception = e;
+                }
+            }
+            if (exception != null)
+            {
+                throw exception;
+            }
+
+        }
+
+
+        private void RefreshEndPointId()
+        {
+            UpdateProgress(Strings.GettingIntegratorID);
+            var endPointConfig = new GaltaNorEndPointConfig.ApplicationServices.EndPointConfig();
+            // Only a masked form of the endpoint id goes into the view model.
+            ViewModel.EndPointId = GaltaNorBasicTools.Domain.Security.StringMask.MaskString(endPointConfig.EndPointId);
+            ViewModel.EndPointCertificate = endPointConfig.EndPointCertificate;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using GarbeLio.Resources;
+using GarbeLio.WinApi;
+
+namespace GarbeLio.Domain
+{
+    class IntegrationServiceManager
+    {
+
+        public void MakeSureCreated()
+        {
+        }
+    }
+}
