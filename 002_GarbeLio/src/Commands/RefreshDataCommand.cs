@@ -58,7 +58,7 @@ namespace GarbeLio.Commands
         private void RefreshEndPointId()
         {
             UpdateProgress(Strings.GettingIntegratorID);
-            var endPointConfig = new GaltaNorEndPointConfig.ApplicationServices.EndPointConfig();
+            var endPointConfig = new CloudStairsEndPointConfig.ApplicationServices.EndPointConfig();
             // Only a masked form of the endpoint id goes into the view model.
             ViewModel.EndPointId = GaltaNorBasicTools.Domain.Security.StringMask.MaskString(endPointConfig.EndPointId);
             ViewModel.EndPointCertificate = endPointConfig.EndPointCertificate;

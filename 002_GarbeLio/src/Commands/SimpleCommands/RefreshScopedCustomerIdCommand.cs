@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using GaltaNorBasicTools.Domain.Web;
 using GarbeLio.Model;
-using GaltaNorEndPointConfig.ApplicationServices;
+using CloudStairsEndPointConfig.ApplicationServices;
 
 namespace GarbeLio.Commands.SimpleCommands
 {

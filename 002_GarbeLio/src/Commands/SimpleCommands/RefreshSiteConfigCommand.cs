@@ -3,7 +3,7 @@ using System.Windows.Input;
 using GaltaNorBasicTools.Domain;
 using GaltaNorBasicTools.Domain.Web;
 using GarbeLio.Model;
-using GaltaNorEndPointConfig.ApplicationServices;
+using CloudStairsEndPointConfig.ApplicationServices;
 
 namespace GarbeLio.Commands.SimpleCommands
 {
