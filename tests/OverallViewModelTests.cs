@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using GarbeLio.Model;
 using GarbeLio.Resources;
 using Microsoft.Win32;
@@ -97,6 +100,42 @@ namespace Tests
             viewModel.IsRunAtStartupChecked = false;
             viewModel.SaveStartupModeCommand.Execute(null);
             Assert.Null(Registry.GetValue(runKey, viewModel.DisplayProductName, null));
+        }
+
+        [Fact]
+        public void RunApplicationStartsTheIntegratorFromTheCurrentDirectory()
+        {
+            var viewModel = CreateViewModel();
+            var binaries = System.AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var file in new[] { "ZalraVo.exe", "GarvaTixInfrastructure.exe" })
+            {
+                File.Copy(Path.Combine(binaries, file), Path.Combine(TestFolder.Path, file), true);
+            }
+
+            viewModel.RunApplicationCommand.Execute(null);
+            try
+            {
+                TestFolder.WaitUntil(() => IntegratorProcesses().Any());
+            }
+            finally
+            {
+                foreach (var process in IntegratorProcesses())
+                {
+                    process.Kill();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mono runs the integrator as mono-sgen, so its process is found by its command line.
+        /// </summary>
+        private static IEnumerable<Process> IntegratorProcesses()
+        {
+            return Process.GetProcesses().Where(process =>
+            {
+                var commandLine = "/proc/" + process.Id + "/cmdline";
+                return File.Exists(commandLine) && File.ReadAllText(commandLine).Contains(TestFolder.Path + @"\ZalraVo.exe");
+            }).ToList();
         }
     }
 }
