@@ -19,6 +19,7 @@ namespace GarbeLio.Wpf
             var screens = new IRefreshableScreen[] { erpConnection };
             new MainWindow(overall, erpConnection, screens).Show();
             overall.RefreshDataCommand.Execute(screens);
+            overall.RefreshServiceStatusCommand.Execute(null);
         }
     }
 }
