@@ -41,6 +41,8 @@ namespace Tests
             {
                 var saved = CreateScreen("127.0.0.1," + port, "secret");
                 saved.ErpSqlUserName = "erp-login";
+                TestFolder.WriteEndPointConfig("<EndPointId>endpoint</EndPointId><Environment Id=\"other\" Name=\"Other\" Type=\"VBScriptEnvironment\">"
+                    + "<Data Key=\"ErpUserName\">other</Data></Environment>");
                 Run(saved, saved.SaveErpCommand);
                 Assert.False(saved.IsScreenActionWarningStatus);
 

@@ -75,7 +75,8 @@ namespace telverio.Infrastructure.Commands
 			const string sqlEnvType = "MsSqlEnvironment";
 			const string vbsEnvType = "VBScriptEnvironment";
 
-			// Only the first environment of each type is read. Any later duplicates are ignored.
+			// Only the first SQL environment is read, and of the VBScript ones only DefaultVBScriptEnv,
+			// the one the persist command writes to.
 			var sqlEnv = endPointConfig.Environments.Configs.Where(env => env.Type == sqlEnvType).FirstOrDefault();
 			if (sqlEnv != null)
 			{
@@ -92,7 +93,7 @@ namespace telverio.Infrastructure.Commands
 				}
 			}
 			
-			var vbsEnv = endPointConfig.Environments.Configs.Where(env => env.Type == vbsEnvType).FirstOrDefault();
+			var vbsEnv = endPointConfig.Environments.Configs.Where(env => env.Type == vbsEnvType && env.Id == "DefaultVBScriptEnv").FirstOrDefault();
 			object erpUserName = null, erpUserPassword = null, installPath = null;
 			if (vbsEnv != null)
 			{
