@@ -8,6 +8,8 @@ using GarbeLio.Helpers;
 using GarbeLio.Resources;
 using GarbeLio.WinApi;
 using GarbeLioCommon.Infrastructure.Commands;
+using GarbeLio.Wpf.Screens;
+using telverio.Infrastructure.Wpf;
 using Xunit;
 
 namespace Tests
@@ -34,10 +36,24 @@ namespace Tests
 
             Assert.Equal(@"NT AUTHORITY\SYSTEM", services.NormalizeAccountName("LocalSystem"));
             Assert.Equal(@"NT AUTHORITY\SYSTEM", services.NormalizeAccountName("system"));
-            Assert.Equal(Environment.UserDomainName + @"\bob", services.NormalizeAccountName(@".\bob"));
+            Assert.Equal(Environment.MachineName + @"\bob", services.NormalizeAccountName(@".\bob"));
             Assert.Equal(Strings.UnknownUser, services.NormalizeAccountName(@"\"));
             Assert.Equal(Strings.UnknownUser, services.NormalizeAccountName(""));
             Assert.Equal(@"CORP\bob", services.NormalizeAccountName(@"CORP\bob"));
+        }
+
+        [Fact]
+        public void FrameRaisesTheDerivedPropertiesWhenTheScreenChangesItsFlags()
+        {
+            var screen = new telverioConnectionViewModel();
+            var frame = new ItemViewModel(screen);
+            var raised = new List<string>();
+            frame.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            screen.IsOperationInProgress = true;
+            screen.IsScreenWarningStatus = true;
+
+            Assert.Equal(new[] { "IsOperationInProgress", "IsNoOperationInProgres", "IsScreenWarningStatus", "ScreenWarningVisibility", "ScreenOkVisibility" }, raised);
         }
 
         [Fact]

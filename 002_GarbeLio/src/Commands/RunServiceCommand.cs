@@ -28,9 +28,10 @@ namespace GarbeLio.Commands
 		public override void Execute(object parameter)
 		{
 			Thread.CurrentThread.CurrentUICulture = _translationCulture;
-			// This is the exe path with the /RunAsService argument attached. It is also the
-			// command line the service is created with below.
-			string servicePath = Path.Combine(Environment.CurrentDirectory, @"ZalraVo.exe /RunAsService");
+			// The quoted exe path with the /RunAsService argument attached. It is the command line
+			// the service is created with below.
+			string exePath = Path.Combine(Environment.CurrentDirectory, @"ZalraVo.exe");
+			string servicePath = "\"" + exePath + "\" /RunAsService";
 			IWindowsServiceNameProvider serviceNameProvider = new WindowsServiceNameBuilder(_basicArgs.ViewModel.DisplayProductName, Assembly.GetEntryAssembly().Location, _basicArgs.ViewModel.DomainSystemNames.ToArray());
 			WindowsServices service = new WindowsServices(serviceNameProvider);
 
@@ -45,7 +46,7 @@ namespace GarbeLio.Commands
 				UpdateProgress(Resources.Strings.CheckingZalraVoServiceExePath);
 				// When this test is true the existing service is kept. Otherwise it is stopped and
 				// deleted so that it can be created again below.
-				if (!File.Exists(servicePath) || servicePath == service.GetServicePath())
+				if (!File.Exists(exePath) || servicePath == service.GetServicePath())
 				{
 					serviceIsInstalled = false;
 				}

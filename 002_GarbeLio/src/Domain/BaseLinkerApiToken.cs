@@ -20,11 +20,14 @@ namespace GarbeLio.Domain
         /// </summary>
         public bool VerifyIsValid()
         {
-            var wb = new WebClient();
-            wb.Headers["Content-Type"] = "application/x-www-form-urlencoded";
-            // URL-encoded because the token goes into a form-encoded body.
-            var token = HttpUtility.UrlEncode(_tokenValue);
-            var response = wb.UploadString("https://api.baselinker.com/connector.php", "token=" + token + "&method=getProductsList");
+            string response;
+            using (var wb = new WebClient())
+            {
+                wb.Headers["Content-Type"] = "application/x-www-form-urlencoded";
+                // URL-encoded because the token goes into a form-encoded body.
+                var token = HttpUtility.UrlEncode(_tokenValue);
+                response = wb.UploadString("https://api.baselinker.com/connector.php", "token=" + token + "&method=getProductsList");
+            }
             if (response.Contains("ERROR_BAD_TOKEN"))
             {
                 return false;

@@ -361,9 +361,9 @@ namespace GarbeLio.Model
                     string domain = "";
                     string user = "";
 
-                    // The path is built from the process's current directory at save time, with
-                    // the /RunAsService argument appended to the executable name.
-                    string endPointPath = Path.Combine(CurrentDirectory, "SellIntegro.exe /RunAsService");
+                    // The path is built from the process's current directory at save time. The
+                    // executable is quoted, as the folder may hold spaces, and /RunAsService follows it.
+                    string endPointPath = "\"" + Path.Combine(CurrentDirectory, "ZalraVo.exe") + "\" /RunAsService";
 
                     string fullUserName = ServiceUserName.Trim();
 
@@ -378,6 +378,8 @@ namespace GarbeLio.Model
                     }
                     else
                     {
+                        // A name without a domain part is an account of this computer.
+                        domain = MachineName;
                         user = fullUserName;
                     }
 

@@ -193,7 +193,10 @@ namespace GarbeLio.WinApi
                 // Win32_Service.Change takes eleven positional arguments, and a null leaves that
                 // setting unchanged. Only the 7th (StartName) and 8th (StartPassword) are set
                 // here.
-                service.InvokeMethod("Change", new object[] { null, null, null, null, null, null, user, password, null, null, null });
+                // A non-zero return value is the failure code, e.g. 22 for an invalid account.
+                var result = service.InvokeMethod("Change", new object[] { null, null, null, null, null, null, user, password, null, null, null });
+                if (Convert.ToUInt32(result) != 0)
+                    throw new ApplicationException("Nie można zmienić konta usługi '" + _serviceName + "', kod: " + result);
             }
         }
 
@@ -280,8 +283,8 @@ namespace GarbeLio.WinApi
             }
             if (parts.Length > 1 && parts[0] == ".")
             {
-                // Environment.UserDomainName is the domain of the user running this tool.
-                return Environment.UserDomainName + "\\" + parts[1];
+                // "." is the local computer, so the account is reported under its name.
+                return Environment.MachineName + "\\" + parts[1];
             }
             // An empty name reaches this check because splitting it gives a single part.
             if (userName.Trim().Equals(@"\") || string.IsNullOrWhiteSpace(userName))
@@ -339,9 +342,10 @@ namespace GarbeLio.WinApi
         }
 
         /// <summary>
-        /// Deletes the service, then blocks until it is no longer listed. It returns quietly when
-        /// the service is not installed (1060). A deletion already pending counts as done. Every
-        /// failure is rethrown as ApplicationException.
+        /// Deletes the service, then blocks until it is no longer listed, for up to 60 s. It
+        /// returns quietly when the service is not installed (1060). A deletion already pending
+        /// counts as done. Every failure, and a service still listed after the wait, is rethrown
+        /// as ApplicationException.
         /// </summary>
         public void DestroyService()
         {
@@ -397,8 +401,8 @@ namespace GarbeLio.WinApi
                 finally
                 {
                     // Handles are closed before the wait below, because Windows removes a deleted
-                    // service only after every handle to it is closed. The loop then polls every
-                    // 100 ms.
+                    // service only after every handle to it is closed and it has stopped. The loop
+                    // then polls every 100 ms, for up to 60 s.
                     if (hService != IntPtr.Zero)
                     {
                         _serviceNativeMethods.CloseServiceHandle(hService);
@@ -411,8 +415,11 @@ namespace GarbeLio.WinApi
                     }
                     if (hasBeenDeleted)
                     {
+                        int start = Environment.TickCount;
                         while (DoesServiceExist())
                         {
+                            if (Environment.TickCount - start >= 60 * 1000)
+                                throw new ApplicationException(_serviceName + " is marked for deletion");
                             Thread.Sleep(100);
                         }
                     }

@@ -35,6 +35,7 @@ namespace GarbeLio.Commands.SimpleCommands
 			try
 			{
 				pipeProxy.Stop();
+				pipeFactory.Close();
 			}
 			catch (CommunicationException)
 			{

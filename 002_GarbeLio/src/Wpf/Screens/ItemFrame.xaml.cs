@@ -57,7 +57,8 @@ namespace GarbeLio.Wpf.Screens
 
         /// <summary>
         /// Forwards a change only when this class has a public property of the same name, found by
-        /// reflection. Other names are dropped, and nothing is done while no one is subscribed.
+        /// reflection, together with the properties derived from it. Other names are dropped, and
+        /// nothing is done while no one is subscribed.
         /// </summary>
         private void ItemViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -66,6 +67,13 @@ namespace GarbeLio.Wpf.Screens
             if (targetProperty != default)
             {
                 NotifyPropertyChanged(e.PropertyName);
+                if (e.PropertyName == nameof(IsOperationInProgress))
+                    NotifyPropertyChanged(nameof(IsNoOperationInProgres));
+                if (e.PropertyName == nameof(IsScreenWarningStatus))
+                {
+                    NotifyPropertyChanged(nameof(ScreenWarningVisibility));
+                    NotifyPropertyChanged(nameof(ScreenOkVisibility));
+                }
             }
         }
 
