@@ -21,7 +21,6 @@ namespace telverio.Infrastructure.Commands
 		/// </summary>
 		public override void Execute(object parameter)
 		{
-			Exception ex = null;
 			try
 			{
 				RefreshErpConnections();
@@ -30,18 +29,15 @@ namespace telverio.Infrastructure.Commands
 			catch (Exception exception)
 			{
 				ViewModel.ScreenStatusText = exception.Message;
-				if (ex == null)
-					ex = exception;
+				throw;
 			}
-			if (ex != null)
-				throw ex;
 		}
 
 		private void RefreshErpConnectionsStatus()
 		{
 			ViewModel.ScreenActionText = Strings.RefreshCompanyData;
 			ViewModel.IsScreenWarningStatus = !ViewModel.SaveErpCommand.CanExecute(null);
-			var corfirmStatus = Strings.CompleteEnovaConnectData;
+			var statusText = Strings.CompleteEnovaConnectData;
 			var warning = true;
 			try
 			{
@@ -55,15 +51,15 @@ namespace telverio.Infrastructure.Commands
 				catch (Exception ex)
 				{
 					Trace.TraceError(ex.ToString());
-					corfirmStatus = Strings.CorrectEnovaConnectData;
+					statusText = Strings.CorrectEnovaConnectData;
 					return;
 				}
-				corfirmStatus = Strings.CompletedEnovaConnectData;
+				statusText = Strings.CompletedEnovaConnectData;
 				warning = false;
 			}
 			finally
 			{
-				ViewModel.ScreenStatusText = corfirmStatus;
+				ViewModel.ScreenStatusText = statusText;
 				ViewModel.IsScreenWarningStatus = warning;
 			}
 		}

@@ -1,7 +1,9 @@
 using GarbeLio.Commands;
 using telverio.Infrastructure.Wpf;
+using telverio.Resources;
 using System;
 using System.Data.SqlClient;
+using System.Diagnostics;
 
 namespace telverio.Infrastructure.Commands
 {
@@ -9,20 +11,19 @@ namespace telverio.Infrastructure.Commands
     /// Checks that the entered database server and login can open a connection, without choosing or
     /// touching any database.
     /// </summary>
-    public class TestErpBackendConnectionCommand : CommandBase<telverio.Infrastructure.Wpf.telverioConnectionViewModel>
+    public class TestErpBackendConnectionCommand : CommandBase<telverioConnectionViewModel>
     {
-        public TestErpBackendConnectionCommand(GarbeLio.Commands.CommandBasicArgs<telverio.Infrastructure.Wpf.telverioConnectionViewModel> basicArgs)
+        public TestErpBackendConnectionCommand(CommandBasicArgs<telverioConnectionViewModel> basicArgs)
             : base(basicArgs)
         { }
 
         public override void Execute(object parameter)
         {
-            UpdateProgress(telverio.Resources.Strings.EnovaConnectionTest);
+            UpdateProgress(Strings.EnovaConnectionTest);
 
             //utwórz parametry połączenia
             var connectionString = new SqlConnectionStringBuilder();
-            string server = ViewModel.ErpSqlServer;
-            connectionString.DataSource = server;
+            connectionString.DataSource = ViewModel.ErpSqlServer;
             // Seconds to wait for the server before the open attempt fails; an unreachable server
             // returns an error after this.
             connectionString.ConnectTimeout = 30;
@@ -52,16 +53,16 @@ namespace telverio.Infrastructure.Commands
             {
                 // The full exception goes to the trace log, while the user sees the readable
                 // message with the cause kept as inner exception.
-                System.Diagnostics.Trace.TraceError(ex.ToString());
-                throw new ApplicationException(telverio.Resources.Strings.UnableConnectToSqlData, ex);
+                Trace.TraceError(ex.ToString());
+                throw new ApplicationException(Strings.UnableConnectToSqlData, ex);
             }
 
-            UpdateProgress(telverio.Resources.Strings.SuccessfulConnectToSqlData);
+            UpdateProgress(Strings.SuccessfulConnectToSqlData);
         }
 
         public override bool CanExecute(object parameter)
         {
-            return ViewModel.BackendAllRequiredDataEntered == true;
+            return ViewModel.BackendAllRequiredDataEntered;
         }
     }
 }

@@ -1,13 +1,14 @@
 using GarbeLio.Commands;
 using telverio.Infrastructure.Wpf;
+using telverio.Resources;
 using System;
 using System.IO;
 
 namespace telverio.Infrastructure.Commands
 {
-    public class TestInstallPathCommand : CommandBase<telverio.Infrastructure.Wpf.telverioConnectionViewModel>
+    public class TestInstallPathCommand : CommandBase<telverioConnectionViewModel>
     {
-        public TestInstallPathCommand(GarbeLio.Commands.CommandBasicArgs<telverio.Infrastructure.Wpf.telverioConnectionViewModel> basicArgs)
+        public TestInstallPathCommand(CommandBasicArgs<telverioConnectionViewModel> basicArgs)
             : base(basicArgs)
         { }
 
@@ -18,9 +19,9 @@ namespace telverio.Infrastructure.Commands
         {
             // A missing, empty or null path makes Exists return false, so all of these are
             // reported as a folder that does not exist.
-            if (!System.IO.Directory.Exists(ViewModel.InstallPath))
+            if (!Directory.Exists(ViewModel.InstallPath))
             {
-                throw new ApplicationException(telverio.Resources.Strings.InstallPathDoesNotExists);
+                throw new ApplicationException(Strings.InstallPathDoesNotExists);
             }
         }
     }
