@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
-
+using System.Windows.Input;
+using CloudStairsEndPointConfig.ApplicationServices;
+using GaltaNorBasicTools.Domain.Security;
 using GarbeLio.Model;
 using GarbeLio.Resources;
 
@@ -8,9 +10,9 @@ namespace GarbeLio.Commands
 {
     class RefreshDataCommand : CommandBase<OverallViewModel>
     {
-        private readonly System.Windows.Input.ICommand _refreshDynamicComponents;
+        private readonly ICommand _refreshDynamicComponents;
 
-        public RefreshDataCommand(CommandBasicArgs<OverallViewModel> basicArgs, System.Windows.Input.ICommand refreshDynamicComponents)
+        public RefreshDataCommand(CommandBasicArgs<OverallViewModel> basicArgs, ICommand refreshDynamicComponents)
             : base(basicArgs)
         {
             _refreshDynamicComponents = refreshDynamicComponents;
@@ -23,7 +25,6 @@ namespace GarbeLio.Commands
         /// </summary>
         public override void Execute(object parameter)
         {
-            Exception exception=null;
             try
             {
                 _refreshDynamicComponents.Execute(parameter);
@@ -42,14 +43,7 @@ namespace GarbeLio.Commands
             catch (Exception e)
             {
                 ViewModel.EndPointTextStatus = e.Message;
-                if (exception == null)
-                {
-                    exception = e;
-                }
-            }
-            if (exception != null)
-            {
-                throw exception;
+                throw;
             }
 
         }
@@ -58,9 +52,9 @@ namespace GarbeLio.Commands
         private void RefreshEndPointId()
         {
             UpdateProgress(Strings.GettingIntegratorID);
-            var endPointConfig = new CloudStairsEndPointConfig.ApplicationServices.EndPointConfig();
+            var endPointConfig = new EndPointConfig();
             // Only a masked form of the endpoint id goes into the view model.
-            ViewModel.EndPointId = GaltaNorBasicTools.Domain.Security.StringMask.MaskString(endPointConfig.EndPointId);
+            ViewModel.EndPointId = StringMask.MaskString(endPointConfig.EndPointId);
             ViewModel.EndPointCertificate = endPointConfig.EndPointCertificate;
         }
     }

@@ -26,7 +26,7 @@ namespace GarbeLio.Commands
             // is cleared.
             if (ViewModel.IsStartAsAppChecked)
             {
-                ViewModel.CurrentServiceStatusUI = Resources.Strings.RunningAsApp;
+                ViewModel.CurrentServiceStatusUI = Strings.RunningAsApp;
                 ViewModel.ServiceStartupUserUI = "";
                 return;
             }

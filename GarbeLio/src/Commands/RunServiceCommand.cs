@@ -37,26 +37,26 @@ namespace GarbeLio.Commands
 
 			Trace.TraceInformation("serviceName:" + serviceNameProvider.ServiceName + " servicePath" + servicePath);
 
-			bool serviceIsInstalled = true;
+			bool mustCreateService = true;
 
-			UpdateProgress(Resources.Strings.CheckingZalraVoServiceExistance);
+			UpdateProgress(Strings.CheckingZalraVoServiceExistance);
 			
 			if (service.DoesServiceExist())
 			{
-				UpdateProgress(Resources.Strings.CheckingZalraVoServiceExePath);
+				UpdateProgress(Strings.CheckingZalraVoServiceExePath);
 				// When this test is true the existing service is kept. Otherwise it is stopped and
 				// deleted so that it can be created again below.
 				if (!File.Exists(exePath) || servicePath == service.GetServicePath())
 				{
-					serviceIsInstalled = false;
+					mustCreateService = false;
 				}
 				else
 				{
-					UpdateProgress(Resources.Strings.StoppingZalraVoService);
+					UpdateProgress(Strings.StoppingZalraVoService);
 					service.StopService();
-					UpdateProgress(Resources.Strings.DeletingZalraVoService);
+					UpdateProgress(Strings.DeletingZalraVoService);
 					service.DestroyService();
-					serviceIsInstalled = true;
+					mustCreateService = true;
 				}
 			}
 
@@ -74,22 +74,22 @@ namespace GarbeLio.Commands
 
 			// This stays true when no service existed at the start, so a service is created in
 			// that case too.
-			if (serviceIsInstalled)
+			if (mustCreateService)
 			{
-				UpdateProgress(Resources.Strings.CreatingZalraVoService);
+				UpdateProgress(Strings.CreatingZalraVoService);
 				service.CreateService(_basicArgs.ViewModel.DisplayProductName, servicePath, null, null, null);
 			}
-			UpdateProgress(Resources.Strings.ChckingIfZalraVoServiceIsWorking);
+			UpdateProgress(Strings.ChckingIfZalraVoServiceIsWorking);
 			if (!service.IsRunning)
 			{
-				UpdateProgress(Resources.Strings.StartingZalraVoService);
+				UpdateProgress(Strings.StartingZalraVoService);
 				service.StartService();
 			}
-			UpdateProgress(Resources.Strings.CheckingZalraVoServiceExistance);
+			UpdateProgress(Strings.CheckingZalraVoServiceExistance);
 			// This is read again after all the steps, and the ready message shows only when the
 			// service exists.
-			base.ViewModel.ServiceExists = service.DoesServiceExist();
-			if (base.ViewModel.ServiceExists)
+			ViewModel.ServiceExists = service.DoesServiceExist();
+			if (ViewModel.ServiceExists)
 			{
 				_basicArgs.UpdateProgres(Strings.ZalraVoServiceIsReady);
 			}

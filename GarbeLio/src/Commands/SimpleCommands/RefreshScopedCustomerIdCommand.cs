@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using GaltaNorBasicTools.Domain.Web;
 using GarbeLio.Model;
+using GarbeLio.Resources;
 using CloudStairsEndPointConfig.ApplicationServices;
 
 namespace GarbeLio.Commands.SimpleCommands
@@ -21,7 +22,6 @@ namespace GarbeLio.Commands.SimpleCommands
 
 		public override void Execute(object parameter)
 		{
-			Exception executionResult = null;
 			try
 			{
 				EndPointConfig endPointConfig = new EndPointConfig();
@@ -32,17 +32,13 @@ namespace GarbeLio.Commands.SimpleCommands
 				// The message is shown in the status text, and then the same exception is thrown
 				// again, so callers still see the failure.
 				_basicArgs.ViewModel.EndPointTextStatus = ex.Message;
-				if (executionResult == null) executionResult = ex;
-			}
-			{
-				if (executionResult != null)
-					throw executionResult;
+				throw;
 			}
 		}
 
 		private void RefreshEndPointScopedCustomerId(string endpointId)
 		{
-			UpdateProgress(Resources.Strings.ScopedCustomerIdLoadingInProgress);
+			UpdateProgress(Strings.ScopedCustomerIdLoadingInProgress);
 
 			var endpointDataModel = new WebEndpointDataRepository();
 
@@ -55,8 +51,8 @@ namespace GarbeLio.Commands.SimpleCommands
 			{
 				// On any failure the view model shows the error text in place of an id. An
 				// ApplicationException carrying that text replaces the original exception.
-				_basicArgs.ViewModel.EndpointScopedCustomerId = Resources.Strings.ScopedCustomerIdErrorInfo;
-				throw new ApplicationException(Resources.Strings.ScopedCustomerIdErrorInfo);
+				_basicArgs.ViewModel.EndpointScopedCustomerId = Strings.ScopedCustomerIdErrorInfo;
+				throw new ApplicationException(Strings.ScopedCustomerIdErrorInfo);
 			}
 
 			_basicArgs.ViewModel.EndpointScopedCustomerId = scopedCustomerId;

@@ -3,6 +3,7 @@ using System.Windows.Input;
 using GaltaNorBasicTools.Domain;
 using GaltaNorBasicTools.Domain.Web;
 using GarbeLio.Model;
+using GarbeLio.Resources;
 using CloudStairsEndPointConfig.ApplicationServices;
 
 namespace GarbeLio.Commands.SimpleCommands
@@ -21,7 +22,6 @@ namespace GarbeLio.Commands.SimpleCommands
 
 		public override void Execute(object parameter)
 		{
-			Exception executionResult = null;
 			try
 			{
                 EndPointConfig endPointConfig = new EndPointConfig();
@@ -32,17 +32,13 @@ namespace GarbeLio.Commands.SimpleCommands
 				// The status text gets the message before the exception is thrown again to the
 				// caller.
 				_basicArgs.ViewModel.EndPointTextStatus = ex.Message;
-			    if (executionResult == null) executionResult = ex;
+				throw;
 			}
-		    {
-		        if (executionResult != null)
-		            throw executionResult;
-            }
 		}
 
 		private void RefreshEndPointSiteConfig(string endpointId)
 		{
-			UpdateProgress(Resources.Strings.SiteConfigLoadingInProgress);
+			UpdateProgress(Strings.SiteConfigLoadingInProgress);
 
 			var endpointDataModel = new WebEndpointDataRepository();
 
@@ -53,8 +49,8 @@ namespace GarbeLio.Commands.SimpleCommands
 			}
 			catch
 			{
-				_basicArgs.ViewModel.EndpointSiteConfig = Resources.Strings.SiteConfigErrorInvalidInfo;
-				throw new ApplicationException(Resources.Strings.SiteConfigErrorInvalidInfo);
+				_basicArgs.ViewModel.EndpointSiteConfig = Strings.SiteConfigErrorInvalidInfo;
+				throw new ApplicationException(Strings.SiteConfigErrorInvalidInfo);
 			}
 
 			_basicArgs.ViewModel.EndpointSiteConfig = siteConfig;

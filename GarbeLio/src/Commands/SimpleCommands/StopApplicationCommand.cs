@@ -16,7 +16,7 @@ namespace GarbeLio.Commands.SimpleCommands
 	{
 		private readonly CultureInfo _translationCulture;
 		private const string applicationName = "ZalraVoHost";
-		private const string adress = @"net.pipe://localhost/";
+		private const string baseAddress = @"net.pipe://localhost/";
 
 		public StopApplicationCommand(CommandBasicArgs<OverallViewModel> basicArgs)
 			: base(basicArgs)
@@ -29,7 +29,7 @@ namespace GarbeLio.Commands.SimpleCommands
 			string hashString = MD5HashCreator.CalculateHash(Directory.GetCurrentDirectory());
 			ChannelFactory<IStandaloneRunnerService> pipeFactory = new ChannelFactory<IStandaloneRunnerService>(
 				new NetNamedPipeBinding(),
-				new EndpointAddress(adress + hashString + "/ZalraVoHost"));
+				new EndpointAddress(baseAddress + hashString + "/" + applicationName));
 
 			IStandaloneRunnerService pipeProxy = pipeFactory.CreateChannel();
 			try
