@@ -16,14 +16,14 @@ namespace GarbeLio.Helpers
     /// </summary>
     public static class StandaloneAppConfig
     {
-        private static string _fileDirectory = Environment.CurrentDirectory + @"\Config\StandaloneAppConfig.xml";
-        private static XmlSerializer _xs = new XmlSerializer(typeof(ConfigInfo));
+        private static string _filePath = Environment.CurrentDirectory + @"\Config\StandaloneAppConfig.xml";
+        private static XmlSerializer _serializer = new XmlSerializer(typeof(ConfigInfo));
 
         public static void UpdateConfig(ConfigInfo info)
         {
-            using (TextWriter writer = new StreamWriter(_fileDirectory))
+            using (TextWriter writer = new StreamWriter(_filePath))
             {
-                _xs.Serialize(writer, info);
+                _serializer.Serialize(writer, info);
             }
         }
 
@@ -33,7 +33,7 @@ namespace GarbeLio.Helpers
         /// </summary>
         public static ConfigInfo ReadConfig()
         {
-            if (!File.Exists(_fileDirectory))
+            if (!File.Exists(_filePath))
             {
                 UpdateConfig(new ConfigInfo {
                     RunAtStartup = true,
@@ -41,9 +41,9 @@ namespace GarbeLio.Helpers
                 });
             }
 
-            using (TextReader writer = new StreamReader(_fileDirectory))
+            using (TextReader reader = new StreamReader(_filePath))
             {
-                return (ConfigInfo)_xs.Deserialize(writer);
+                return (ConfigInfo)_serializer.Deserialize(reader);
             }
         }
 

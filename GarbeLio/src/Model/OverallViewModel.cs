@@ -2,6 +2,7 @@ namespace GarbeLio.Model
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Diagnostics;
     using System.IO;
@@ -40,8 +41,8 @@ namespace GarbeLio.Model
         private bool _isActionWarningStatus;
         private string _endpointSiteConfig;
         private string _endpointScopedCustomerId;
-        private readonly System.Collections.ObjectModel.ObservableCollection<string> _erpCompanyNames = new Wpf.ThreadSafeObservableCollection<string>();
-        private readonly System.Collections.ObjectModel.ObservableCollection<string> _erpOperators = new Wpf.ThreadSafeObservableCollection<string>();
+        private readonly ObservableCollection<string> _erpCompanyNames = new ThreadSafeObservableCollection<string>();
+        private readonly ObservableCollection<string> _erpOperators = new ThreadSafeObservableCollection<string>();
         private string _ServiceStatusText;
 
         private ICommand _closeCommand;
@@ -222,7 +223,7 @@ namespace GarbeLio.Model
             }
         }
 
-        public System.Collections.ObjectModel.ObservableCollection<string> ErpCompanyNames
+        public ObservableCollection<string> ErpCompanyNames
         {
             get
             {
@@ -230,7 +231,7 @@ namespace GarbeLio.Model
             }
         }
 
-        public System.Collections.ObjectModel.ObservableCollection<string> ErpOperators
+        public ObservableCollection<string> ErpOperators
         {
             get
             {
@@ -254,20 +255,20 @@ namespace GarbeLio.Model
 
             foreach (var subViewModel in subViewModels.Union(new OverallViewModel[] { this }))
             {
-                var subViewModelAsStatus = subViewModel as IScreenViewModel;
+                var screenViewModel = subViewModel as IScreenViewModel;
                 // Only changes of ScreenActionText and IsScreenActionWarningStatus are mirrored.
                 // Whichever screen raised the latest change wins the shared ActionTextStatus and
                 // IsActionWarningStatus.
-                subViewModelAsStatus.PropertyChanged += (s, a) =>
+                screenViewModel.PropertyChanged += (s, a) =>
                 {
                     if (a.PropertyName == nameof(ScreenActionText))
                     {
-                        ActionTextStatus = ((IStatusViewModel)subViewModelAsStatus).ScreenActionText;
+                        ActionTextStatus = ((IStatusViewModel)screenViewModel).ScreenActionText;
                     }
 
                     if (a.PropertyName == nameof(IsScreenActionWarningStatus))
                     {
-                        IsActionWarningStatus = ((IStatusViewModel)subViewModelAsStatus).IsScreenActionWarningStatus;
+                        IsActionWarningStatus = ((IStatusViewModel)screenViewModel).IsScreenActionWarningStatus;
                     }
                 };
             }
@@ -283,7 +284,7 @@ namespace GarbeLio.Model
 
             // Expects a sequence of IRefreshableScreen and ignores any other parameter. A screen
             // that throws is traced and skipped, so the screens after it are still refreshed.
-            var restartServiceCommand = new RelayCommand(dynamicComponents =>
+            var refreshScreensCommand = new RelayCommand(dynamicComponents =>
             {
                 if (dynamicComponents is IEnumerable<IRefreshableScreen> screens)
                 {
@@ -301,9 +302,9 @@ namespace GarbeLio.Model
                 }
             });
 
-            _refreshDataCommand = new BackroundProcessingCommand(this, "", new RefreshDataProcessCommand(commonArgs, restartServiceCommand));
-            _refreshSiteConfigCommand = new NoLockProcessingCommand(this, "", new RefreshSiteConfigProcessCommand(commonArgs, restartServiceCommand));
-            _refreshScopedCustomerIdCommand = new NoLockProcessingCommand(this, "", new RefreshScopedCustomerIdProcessCommand(commonArgs, restartServiceCommand));
+            _refreshDataCommand = new BackroundProcessingCommand(this, "", new RefreshDataProcessCommand(commonArgs, refreshScreensCommand));
+            _refreshSiteConfigCommand = new NoLockProcessingCommand(this, "", new RefreshSiteConfigProcessCommand(commonArgs, refreshScreensCommand));
+            _refreshScopedCustomerIdCommand = new NoLockProcessingCommand(this, "", new RefreshScopedCustomerIdProcessCommand(commonArgs, refreshScreensCommand));
 
             _closeCommand = new RelayCommand(_ => { Application.Current.Shutdown(); });
 
@@ -383,7 +384,7 @@ namespace GarbeLio.Model
                         user = fullUserName;
                     }
 
-                    string userNameIntervalCompatible = domain + "\\" + user;
+                    string qualifiedUserName = domain + "\\" + user;
 
                     // Credentials are checked and the logon right is granted before the service is
                     // touched. A wrong password therefore aborts the save while the service
@@ -404,7 +405,7 @@ namespace GarbeLio.Model
                         {
                             // The chosen account needs SeServiceLogonRight, otherwise the service
                             // manager cannot start the service under it.
-                            lsaWrapper.AddPrivileges(userNameIntervalCompatible, "SeServiceLogonRight");
+                            lsaWrapper.AddPrivileges(qualifiedUserName, "SeServiceLogonRight");
                         }
                     }
 
@@ -420,7 +421,7 @@ namespace GarbeLio.Model
                     }
                     else
                     {
-                        servicesWrapper.ChangeUserWmi(userNameIntervalCompatible, password);
+                        servicesWrapper.ChangeUserWmi(qualifiedUserName, password);
                     }
 
                     // Once the service is configured, the desktop app is stopped and its logon

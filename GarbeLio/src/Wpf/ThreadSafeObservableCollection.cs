@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -23,7 +24,7 @@ namespace GarbeLio.Wpf
             OnCreatorThread(() => base.OnPropertyChanged(e));
         }
 
-        private void OnCreatorThread(System.Action action)
+        private void OnCreatorThread(Action action)
         {
             if (_context == null || _context == SynchronizationContext.Current)
             {
