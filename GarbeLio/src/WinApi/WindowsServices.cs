@@ -165,6 +165,9 @@ namespace GarbeLio.WinApi
         //Error code definitions from System Error Codes (1000-1299)
         public const int ERROR_SERVICE_MARKED_FOR_DELETE = 1072;
 
+        // How long a wait for a service's status, or for a deleted service to go, may take.
+        private const int waitTimeoutMilliseconds = 60 * 1000;
+
         /// <summary>
         /// Escapes a value for a single-quoted WQL string literal. Backslashes are doubled first,
         /// so the ones added before quotes are not doubled again. Example: a'b becomes a\'b.
@@ -359,8 +362,7 @@ namespace GarbeLio.WinApi
                     var errorCode = Marshal.GetLastWin32Error();
                     Trace.TraceInformation($"OpenSCManager failed LastError: {errorCode}");
                     Marshal.ThrowExceptionForHR(
-                        HRESULT_FROM_WIN32(
-                            Marshal.GetLastWin32Error()));
+                        HRESULT_FROM_WIN32(errorCode));
                 }
                 var hService = IntPtr.Zero;
                 try
@@ -375,8 +377,7 @@ namespace GarbeLio.WinApi
                             return;
                         }
                         Marshal.ThrowExceptionForHR(
-                            HRESULT_FROM_WIN32(
-                                Marshal.GetLastWin32Error()));
+                            HRESULT_FROM_WIN32(errorCode));
                     }
 
                     if (
@@ -390,8 +391,7 @@ namespace GarbeLio.WinApi
                         {
                             Trace.TraceInformation($"Skipped throwing");
                             Marshal.ThrowExceptionForHR(
-                            HRESULT_FROM_WIN32(
-                                Marshal.GetLastWin32Error()));
+                            HRESULT_FROM_WIN32(errorCode));
                         }
                     }
 
@@ -418,7 +418,7 @@ namespace GarbeLio.WinApi
                         int start = Environment.TickCount;
                         while (DoesServiceExist())
                         {
-                            if (Environment.TickCount - start >= 60 * 1000)
+                            if (Environment.TickCount - start >= waitTimeoutMilliseconds)
                                 throw new ApplicationException(_serviceName + " is marked for deletion");
                             Thread.Sleep(100);
                         }
@@ -476,19 +476,19 @@ namespace GarbeLio.WinApi
         /// Requires a provider with a non-empty ServiceName. That name is kept for the whole life
         /// of this instance.
         /// </summary>
-        public WindowsServices(IWindowsServiceNameProvider serviceName)
+        public WindowsServices(IWindowsServiceNameProvider serviceNameProvider)
         {
-            if (serviceName == null)
+            if (serviceNameProvider == null)
             {
-                throw new ArgumentNullException("serviceName");
+                throw new ArgumentNullException(nameof(serviceNameProvider));
             }
 
-            if (string.IsNullOrEmpty(serviceName.ServiceName))
+            if (string.IsNullOrEmpty(serviceNameProvider.ServiceName))
             {
                 throw new ArgumentNullException("ServiceName");
             }
 
-            _serviceName = serviceName.ServiceName;
+            _serviceName = serviceNameProvider.ServiceName;
         }
 
         /// <summary>
@@ -657,20 +657,17 @@ namespace GarbeLio.WinApi
                     // reached the target ends in the TimeoutException handled below.
                     controller.WaitForStatus(targetStatus, new TimeSpan(1000));
                 }
-                catch (System.ServiceProcess.TimeoutException e)
+                catch (System.ServiceProcess.TimeoutException)
                 {
-                    int timeout = 0;
-                    try { timeout = 60 * 1000; }
-                    catch { timeout = 600 * 1000; }
-                    if ((timeout > 0) && (Environment.TickCount - start >= timeout))
+                    if (Environment.TickCount - start >= waitTimeoutMilliseconds)
                     {
-                        throw e;
+                        throw;
                     }
                     // A status that is neither target nor intermediate ends the wait at once, for
                     // example Stopped while waiting for Running.
                     if ((controller.Status != targetStatus) && (controller.Status != intermediateStatus))
                     {
-                        throw e;
+                        throw;
                     }
                 }
             }
