@@ -14,12 +14,12 @@ namespace GarvaTix.ApplicationServices
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class TaskWorkerServer : IStandaloneRunnerService
     {
-        private const string adress = @"net.pipe://localhost/";
+        private const string baseAddress = @"net.pipe://localhost/";
         private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
 
         public void Run(string hostName)
         {
-            string address = adress + MD5HashCreator.CalculateHash(Directory.GetCurrentDirectory()) + "/" + hostName;
+            string address = baseAddress + MD5HashCreator.CalculateHash(Directory.GetCurrentDirectory()) + "/" + hostName;
             using (var host = new ServiceHost(this))
             {
                 host.AddServiceEndpoint(typeof(IStandaloneRunnerService), new NetNamedPipeBinding(), address);
